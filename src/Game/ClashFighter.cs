@@ -256,6 +256,7 @@ namespace Game
             {
                 CrashManager.Instance.LogToFile(CrashManager.Instance.GetTimeTick() + " " + Id + " Init " + csvID);
             }
+            RefreshModel();
         }
 
         /// <summary>

@@ -379,6 +379,8 @@ namespace Game
             lTower.Clear();
             lFighter.Clear();
             lClashCard.Clear();
+            lAttack.Clear();
+            lClashUse.Clear();
 
             bInitCard = false;
 
@@ -968,7 +970,7 @@ namespace Game
                                 }
                             }
                             pAtk.MoveDistance -= fMove;
-                            // The attack goes back into the queue at the current tick with its
+                            // The attack goes back into the queue for the next tick with its
                             // advanced position. The shared HitFighter list travels along with it.
                             if (pAtk.MoveDistance > 0)
                             {
@@ -1502,8 +1504,8 @@ namespace Game
             lAttack.Add(pAtk);
         }
         /// <summary>
-        /// Queues a moving box attack due this tick. Its step per tick comes from moveSpeed, and it
-        /// runs until MoveDistance is used up.
+        /// Queues a moving box attack due on the next tick, so that it moves one step a tick. Its
+        /// step per tick comes from moveSpeed, and it runs until MoveDistance is used up.
         /// </summary>
         public void AddMoveAttack(uint statusId, bool mirrored, float x, float y, float atk, float TowerAtk, float AoeWidth, float AoeHeight, float moveSpeed, float MoveDistance, int hitEffect
             , List<uint> hitFighter,
@@ -1512,7 +1514,7 @@ namespace Game
             SClashAttack pAtk = new SClashAttack();
 
             pAtk.uStatusId = statusId;
-            pAtk.uTimeTick = uTimeTick;
+            pAtk.uTimeTick = uTimeTick + 1;
             pAtk.Atk = atk;
             pAtk.TowerAtk = TowerAtk;
             pAtk.AoeRange = 0;

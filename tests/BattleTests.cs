@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Game;
+using Game.NavMesh;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class BattleTests
+{
+    /// <summary>The scene's named objects, found before the fight hides them.</summary>
+    Dictionary<string, GameObject> scene = new Dictionary<string, GameObject>();
+
+    CrashManager NewFight(uint seed = 7)
+    {
+        BattleScene.Load();
+        foreach (string name in new[] { "mousemask", "AoeArea", "red_00", "red_01", "red_10", "red_11" })
+        {
+            scene[name] = GameObject.Find(name);
+        }
+        CrashManager crash = CrashManager.Instance;
+        crash.bEnableFileLog = false;
+        crash.Start(2, 3, seed, 0, true);
+        crash.LoadMesh(Path.Combine(AppContext.BaseDirectory, "Data", "ClashMesh.json"));
+        crash.OnSceneLoaded();
+        crash.StartFight();
+        return crash;
+    }
+
+    /// <summary>Plays a card for the next tick and runs that tick; returns the units it spawned.</summary>
+    static List<ClashFighter> Play(CrashManager crash, uint card, float x, float z, bool mirrored, uint startTick = 100000)
+    {
+        int before = crash.lFighter.Count;
+        crash.OnUseCard(card, 1, x, z, mirrored, crash.GetTimeTick() + 1, startTick);
+        crash.Update();
+        return crash.lFighter.Skip(before).Where(f => f.csvID == card).ToList();
+    }
+
+    static void Run(CrashManager crash, int ticks)
+    {
+        for (int i = 0; i < ticks; i++)
+        {
+            crash.Update();
+        }
+    }
+
+    static void Hit(CrashManager crash, ClashFighter target, float atk, float stun = 0, float buffTime = 0, float buffSpeedPer = 0)
+    {
+        crash.AddDelayAttack(1, !target.Mirrored, target, atk, 0, 0, 0, false, 0, 0, 0, 1, 0, stun, buffTime, 0, 0, 0, buffSpeedPer, 0);
+    }
+
+    [Fact]
+    public void SetUpMakesSixTowersWithTableStatsAtTheirLevels()
+    {
+        CrashManager crash = NewFight();
+        Assert.Equal(6, crash.lTower.Count);
+        ClashFighter own = crash.lTower.Single(t => t.bMainTower && !t.Mirrored);
+        Assert.Same(crash.mainTower, own);
+        Assert.Equal(2400u + 120, own.Hp);
+        Assert.Equal("tower_main", own.ModelName);
+        Assert.True(own.bModelLoaded);
+        Assert.Equal(eClashFighterType.eFighter_Tower, own.FightType);
+        Assert.Equal(1400u + 80 * 2, crash.lTower.Single(t => t.Mirrored && t.pos.z > 9).Hp);
+        Assert.Equal(4f, crash.lTower.Single(t => t.bMainTower && t.Mirrored).transformPos.x);
+        Assert.True(crash.Update());
+    }
+
+    [Fact]
+    public void MousePlaySpawnsTheCardsUnitsThatWaitForTheirStartTick()
+    {
+        CrashManager crash = NewFight();
+        Input.mousePosition = new Vector3(20.3f, 2.7f, 0);
+        Assert.True(crash.OnClashUse(11, true));
+        Assert.False(crash.OnClashUse(11, true));
+        Run(crash, 2);
+        List<ClashFighter> units = crash.lFighter.Where(f => f.csvID == 11).ToList();
+        Assert.Equal(2, units.Count);
+        Assert.Equal(20.5f, units[0].pos.x);
+        Assert.Equal(2.5f, units[0].pos.z);
+        Assert.False(units[0].Mirrored);
+        Run(crash, 25);
+        Assert.Equal(20.5f, units[0].pos.x);
+        Run(crash, 10);
+        Assert.True(units[0].pos.x < 20.5f);
+
+        Input.mousePosition = new Vector3(16.2f, 9.3f, 0);
+        Assert.False(crash.OnClashUse(11, true));
+        Assert.True(crash.OnClashUse(11, false));
+    }
+
+    [Fact]
+    public void OpponentsPlayIsReleasedOnItsTickInTheMirroredFrame()
+    {
+        CrashManager crash = NewFight();
+        crash.OnUseCard(13, 1, 20.5f, 14.5f, true, 3, 33);
+        Run(crash, 2);
+        Assert.Empty(crash.lFighter);
+        crash.Update();
+        Assert.Equal(3, crash.lFighter.Count);
+        Assert.All(crash.lFighter, f => Assert.Equal(11.5f, f.transformPos.x));
+        Assert.Equal(33u, crash.lFighter[0].uStartTimeTick);
+    }
+
+    [Fact]
+    public void FightRunsUntilAMainTowerFallsAndEnds()
+    {
+        CrashManager crash = NewFight();
+        uint[] ticks = { 0, 20, 40, 300, 320, 340, 600, 620 };
+        bool running = true;
+        while (running && crash.GetTimeTick() < 3000)
+        {
+            if (ticks.Contains(crash.GetTimeTick()))
+            {
+                Input.mousePosition = new Vector3(20.5f, crash.GetTimeTick() % 40 == 20 ? 14.5f : 2.5f, 0);
+                Assert.True(crash.OnClashUse(14, true));
+            }
+            running = crash.Update();
+        }
+        Assert.False(running);
+        ClashFighter enemyMain = crash.lTower.Single(t => t.bMainTower && t.Mirrored);
+        Assert.Equal(0u, enemyMain.Hp);
+        Assert.True(crash.mainTower.Hp > 0);
+        Assert.All(crash.lTower.Where(t => t.Mirrored), t => Assert.True(t.bDead));
+        Assert.False(crash.Update());
+
+        crash.End(0);
+        Assert.All(crash.lTower, t => Assert.Equal(!t.Mirrored, t.Object.activeSelf));
+        Assert.False(crash.IsFighting());
+    }
+
+    [Fact]
+    public void PlacementHelpersFollowTheMouseAndTheMesh()
+    {
+        CrashManager crash = NewFight();
+        Assert.True(crash.OnCheckPoly(new Vector3(20.2f, 2.2f, 0)));
+        Assert.False(crash.OnCheckPoly(new Vector3(16.2f, 9.3f, 0)));
+
+        Input.mousePosition = new Vector3(20.2f, 3.9f, 0);
+        crash.ShowMouseMask(true);
+        Assert.True(scene["mousemask"].activeSelf);
+        Assert.Equal(20.5f, scene["mousemask"].transform.position.x);
+        Assert.Equal(3.5f, scene["mousemask"].transform.position.z);
+        crash.ShowMouseMask(false);
+        Assert.False(scene["mousemask"].activeSelf);
+
+        crash.ShowAoeArea(true, 1.5f);
+        Assert.True(scene["AoeArea"].activeSelf);
+        Assert.Equal(3f, scene["AoeArea"].transform.localScale.x);
+
+        crash.SetMaskVisible(true);
+        Assert.True(scene["red_11"].activeSelf);
+    }
+
+    [Fact]
+    public void BattleLogGoesToClashLog()
+    {
+        string path = PathResolver.GetWritePath("clash.log");
+        File.Delete(path);
+        CrashManager crash = NewFight();
+        crash.bEnableFileLog = true;
+        Play(crash, 10, 20.5f, 2.5f, false);
+        crash.bEnableFileLog = false;
+        Assert.Contains(" Init 10", File.ReadAllText(path));
+    }
+
+    [Fact]
+    public void CardListIsKeptUntilTheNextFight()
+    {
+        CrashManager crash = NewFight();
+        SClashCardData card = new SClashCardData { cardId = 12, count5 = 1 };
+        crash.OnNotifyClashCard(new List<SClashCardData> { card });
+        Assert.Equal(12u, crash.lClashCard.Single().cardId);
+        crash.Start(1, 1, 1, 0, true);
+        Assert.Empty(crash.lClashCard);
+    }
+
+    [Fact]
+    public void PathCrossesTheRiverByABridgeAndEndsAtTheEnd()
+    {
+        CrashManager crash = NewFight();
+        List<Vector3> path = crash.FindPath(new navVec3(7, 0, 9), new navVec3(25, 0, 10));
+        Vector3 last = path[path.Count - 1];
+        Assert.Equal(25f, last.x);
+        Assert.Equal(10f, last.z);
+        Vector3 prev = new Vector3(7, 0, 9);
+        foreach (Vector3 p in path)
+        {
+            float zAtRiver = prev.z + (p.z - prev.z) * (15.5f - prev.x) / (p.x - prev.x);
+            if (prev.x < 15.5f && p.x >= 15.5f)
+            {
+                Assert.True(zAtRiver > 1 && zAtRiver < 4 || zAtRiver > 13 && zAtRiver < 16, "crosses at z " + zAtRiver);
+            }
+            prev = p;
+        }
+        Assert.Empty(crash.FindPath(new navVec3(7, 0, 9), new navVec3(40, 0, 9)));
+        Assert.True(crash.CheckPoly(new navVec3(20.5, 0, 9.5)));
+        Assert.True(crash.CheckPoly(new navVec3(16.5, 0, 2.5)));
+        Assert.False(crash.CheckPoly(new navVec3(16.5, 0, 9.5)));
+    }
+}
