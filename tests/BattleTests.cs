@@ -200,4 +200,137 @@ public class BattleTests
         Assert.True(crash.CheckPoly(new navVec3(16.5, 0, 2.5)));
         Assert.False(crash.CheckPoly(new navVec3(16.5, 0, 9.5)));
     }
+
+    [Fact]
+    public void TargetChoiceSkipsAirForShotAndFightersForTowerAttackers()
+    {
+        CrashManager crash = NewFight();
+        ClashFighter gunner = Play(crash, 11, 14.5f, 9, false)[0];
+        ClashFighter rider = Play(crash, 14, 14.5f, 9.5f, false)[0];
+        ClashFighter knight = Play(crash, 10, 14.5f, 10.5f, false)[0];
+        ClashFighter bat = Play(crash, 13, 18.5f, 9, true)[0];
+        ClashFighter enemy = Play(crash, 10, 19.5f, 9, true)[0];
+        Assert.Same(enemy, crash.FindEnemyFighter(gunner));
+        Assert.Same(bat, crash.FindEnemyFighter(knight));
+        Assert.Null(crash.FindEnemyFighter(rider));
+        Assert.True(crash.FindEnemyTower(rider).Mirrored);
+    }
+
+    [Fact]
+    public void HitsTakeTheShieldFirstThenHpWithStunAndBuff()
+    {
+        CrashManager crash = NewFight();
+        ClashFighter knight = Play(crash, 10, 20.5f, 9.5f, true, 2)[0];
+        Hit(crash, knight, 200);
+        crash.Update();
+        Assert.Equal(660u, knight.Hp);
+        Assert.Equal(-50f, knight.fDamageShield);
+
+        Hit(crash, knight, 100, 1, 2, -0.5f);
+        crash.Update();
+        Assert.Equal(560u, knight.Hp);
+        Assert.Equal(0f, knight.Animation.speed);
+        float x = knight.pos.x;
+        Run(crash, 25);
+        Assert.Equal(x, knight.pos.x);
+        Run(crash, 10);
+        Assert.True(knight.pos.x < x);
+        Assert.Equal(0.6f, knight.speed, 3);
+        Run(crash, 40);
+        Assert.Equal(1.2f, knight.speed, 3);
+    }
+
+    [Fact]
+    public void AoeNumPicksTheLowestHpOrBySeed()
+    {
+        CrashManager crash = NewFight();
+        List<ClashFighter> bats = Play(crash, 13, 20.5f, 9.5f, true);
+        Hit(crash, bats[1], 30);
+        crash.Update();
+        crash.AddDelayAttack(1, false, 11.5f, 9.5f, 10, 0, 2, 1, true, 0, 0, 0, 1, 0, 0, new List<uint>(), 0, 0, 0, 0, 0, 0);
+        crash.Update();
+        Assert.Equal(new uint[] { 70, 30, 70 }, bats.Select(b => b.Hp));
+
+        Func<uint, int> pick = seed =>
+        {
+            crash = NewFight(seed);
+            bats = Play(crash, 13, 20.5f, 9.5f, true);
+            crash.AddDelayAttack(1, false, 11.5f, 9.5f, 10, 0, 2, 1, false, 0, 0, 0, 1, 0, 0, new List<uint>(), 0, 0, 0, 0, 0, 0);
+            crash.Update();
+            return bats.FindIndex(b => b.Hp == 60);
+        };
+        List<int> picks = Enumerable.Range(1, 8).Select(seed => pick((uint)seed)).ToList();
+        Assert.Equal(picks, Enumerable.Range(1, 8).Select(seed => pick((uint)seed)));
+        Assert.True(picks.Distinct().Count() > 1);
+    }
+
+    [Fact]
+    public void RepeatsComeStepTimeApartAndSkipFightersAlreadyHit()
+    {
+        CrashManager crash = NewFight();
+        List<ClashFighter> bats = Play(crash, 13, 20.5f, 9.5f, true);
+        ClashFighter bomber = Play(crash, 12, 20.5f, 3.5f, true)[0];
+        crash.AddDelayAttack(1, false, bomber, 10, 0, 0, 0, false, 0, 0, 0, 3, 0.5f, 0, 0, 0, 0, 0, 0, 0);
+        crash.AddDelayAttack(1, false, 11.5f, 9.5f, 10, 0, 2, 1, true, 0, 0, 0, 3, 0.5f, 0, new List<uint>(), 0, 0, 0, 0, 0, 0);
+        crash.Update();
+        Assert.Equal(290u, bomber.Hp);
+        Run(crash, 10);
+        Assert.Equal(290u, bomber.Hp);
+        Run(crash, 30);
+        Assert.Equal(270u, bomber.Hp);
+        Assert.All(bats, b => Assert.Equal(60u, b.Hp));
+    }
+
+    [Fact]
+    public void MovingBoxStepsOncePerTickAndKeepsLaterAttacks()
+    {
+        CrashManager crash = NewFight();
+        ClashFighter skeleton = Play(crash, 16, 22, 9, true)[0];
+        ClashFighter bomber = Play(crash, 12, 22, 3, true)[0];
+        crash.AddDelayAttack(1, false, bomber, 5, 0, 0, 0, false, 0, 0, 0.1f, 1, 0, 0, 0, 0, 0, 0, 0, 0);
+        crash.AddMoveAttack(1, false, 14, 9, 7, 0, 1, 2, 6, 10, 0, new List<uint>(), 0, 0, 0, 0, 0, 0);
+        Run(crash, 5);
+        Assert.Equal(60u, skeleton.Hp);
+        Assert.Equal(295u, bomber.Hp);
+        Run(crash, 20);
+        Assert.Equal(53u, skeleton.Hp);
+        Run(crash, 40);
+        Assert.Equal(53u, skeleton.Hp);
+    }
+
+    [Fact]
+    public void DeathsSummonCastAndBlastAndBuildingsSummonAndDecay()
+    {
+        CrashManager crash = NewFight();
+        ClashFighter hut = Play(crash, 15, 20.5f, 9.5f, false, 0)[0];
+        Run(crash, 150);
+        Assert.DoesNotContain(crash.lFighter, f => f.csvID == 16);
+        Run(crash, 2);
+        List<ClashFighter> summoned = crash.lFighter.Where(f => f.csvID == 16).ToList();
+        Assert.Equal(2, summoned.Count);
+        Assert.All(summoned, f => Assert.Equal(crash.GetTimeTick() - 1 + 30, f.uStartTimeTick));
+        Assert.InRange(hut.Hp, 640u, 660u);
+
+        ClashFighter brute = Play(crash, 17, 12, 9, false)[0];
+        ClashFighter bomber = Play(crash, 12, 12, 12, false)[0];
+        List<ClashFighter> enemies = Play(crash, 16, 19.5f, 12, true);
+        Hit(crash, brute, 5000);
+        Hit(crash, bomber, 5000);
+        Run(crash, 3);
+        Assert.Equal(4, crash.lFighter.Count(f => f.csvID == 16 && !f.Mirrored));
+        Assert.Single(crash.lFighter, f => f.csvID == 18 && f.pos.x == 12);
+        Assert.All(enemies, e => Assert.True(e.bDead));
+    }
+
+    [Fact]
+    public void PlacementMaskFollowsTheEnemySideTowers()
+    {
+        CrashManager crash = NewFight();
+        crash.SetMaskVisible(true);
+        Hit(crash, crash.lTower.Single(t => t.Mirrored && t.pos.z > 9), 100000);
+        crash.Update();
+        Assert.False(scene["red_11"].activeSelf);
+        Assert.True(scene["red_01"].activeSelf);
+        Assert.True(crash.Update());
+    }
 }
