@@ -167,14 +167,19 @@ public class BattleTests
     }
 
     [Fact]
-    public void CardListIsKeptUntilTheNextFight()
+    public void CardListPlaysAndAttacksEndWithTheFight()
     {
         CrashManager crash = NewFight();
         SClashCardData card = new SClashCardData { cardId = 12, count5 = 1 };
         crash.OnNotifyClashCard(new List<SClashCardData> { card });
         Assert.Equal(12u, crash.lClashCard.Single().cardId);
-        crash.Start(1, 1, 1, 0, true);
+        crash.OnUseCard(10, 1, 20.5f, 2.5f, false, 20, 20);
+        crash.AddDelayAttack(1, true, 28, 9, 100, 0, 1, 0, false, 0, 0, 0, 1, 0, 0, new List<uint>(), 0, 0, 0, 0, 0, 0);
+        crash = NewFight();
         Assert.Empty(crash.lClashCard);
+        Run(crash, 30);
+        Assert.Empty(crash.lFighter);
+        Assert.Equal(crash.mainTower.BaseHp, crash.mainTower.Hp);
     }
 
     [Fact]

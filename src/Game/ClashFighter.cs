@@ -223,7 +223,7 @@ namespace Game
         /// <summary>
         /// This resets a pooled or fresh unit for a given table row. Any existing model is
         /// destroyed, and the script call then refills the stats for Id. A tower's ModelName keeps
-        /// only the part before the first ';'.
+        /// only the part before the first ';'. The model is loaded last.
         /// </summary>
         public void InitParam(uint uCsvID, Vector3 vPos, bool reflex, uint spawnSource)
         {
