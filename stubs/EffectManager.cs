@@ -42,12 +42,12 @@ public class EffectManager
 
     public void CreateSceneEffect(int effectId, Vector3 from, Vector3 to)
     {
-        a2003(effectId, to, from, null, false);
+        PlayEffect(effectId, from, to);
     }
 
     public void CreateSceneEffect(int effectId, uint fromId, uint toId)
     {
-        a2003(effectId, PosOf(toId), PosOf(fromId), null, false);
+        PlayEffect(effectId, fromId, toId);
     }
 
     static Vector3 PosOf(uint fighterId)

@@ -83,6 +83,9 @@ namespace Game.NavMesh
     {
         public navVec3[] vecs;
         public navNode[] nodes;
+        /// <summary>
+        /// Bounds of the mesh on the x/z plane.
+        /// </summary>
         public navVec3 min;
         public navVec3 max;
 
@@ -110,12 +113,14 @@ namespace Game.NavMesh
 
         public void calcBound()
         {
-            min = new navVec3(double.MaxValue, double.MaxValue, double.MaxValue);
-            max = new navVec3(double.MinValue, double.MinValue, double.MinValue);
+            min = new navVec3(double.MaxValue, 0, double.MaxValue);
+            max = new navVec3(double.MinValue, 0, double.MinValue);
             foreach (navVec3 v in vecs)
             {
-                min = new navVec3(Math.Min(min.x, v.x), Math.Min(min.y, v.y), Math.Min(min.z, v.z));
-                max = new navVec3(Math.Max(max.x, v.x), Math.Max(max.y, v.y), Math.Max(max.z, v.z));
+                min.x = Math.Min(min.x, v.x);
+                min.z = Math.Min(min.z, v.z);
+                max.x = Math.Max(max.x, v.x);
+                max.z = Math.Max(max.z, v.z);
             }
         }
 
