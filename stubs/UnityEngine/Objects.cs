@@ -111,20 +111,17 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Nothing is animated: only the speed is kept.</summary>
     public class Animator : Component
     {
         public float speed = 1f;
-        Dictionary<string, bool> m_dicBool = new Dictionary<string, bool>();
-        public string playing;
 
         public void SetBool(string name, bool value)
         {
-            m_dicBool[name] = value;
         }
 
         public void Play(string stateName, int layer, float normalizedTime)
         {
-            playing = stateName;
         }
     }
 
