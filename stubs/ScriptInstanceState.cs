@@ -72,8 +72,8 @@ public class ScriptInstanceState
         {
             CrashManager.Instance.m_uAllocID++;
             ClashFighter unit = FighterFactory.Instance.CreateEntity(CrashManager.Instance.m_uAllocID, FighterKind.eClash) as ClashFighter;
-            unit.InitParam(cardId, new Vector3(x, 0, y), mirrored, level);
             unit.uStartTimeTick = startTick;
+            unit.InitParam(cardId, new Vector3(x, 0, y), mirrored, level);
             CrashManager.Instance.lFighter.Add(unit);
         }
     }

@@ -83,8 +83,12 @@ public class BattleTests
         Assert.False(units[0].Mirrored);
         Run(crash, 25);
         Assert.Equal(20.5f, units[0].pos.x);
+        Assert.Equal(0f, units[0].Animation.speed);
+        Assert.Equal("Self-Illumin/Specular", units[0].Object.GetComponent<SkinnedMeshRenderer>().material.shader.name);
         Run(crash, 10);
         Assert.True(units[0].pos.x < 20.5f);
+        Assert.Equal(1.2f / 1.5f, units[0].Animation.speed);
+        Assert.StartsWith("TSM2/", units[0].Object.GetComponent<SkinnedMeshRenderer>().material.shader.name);
 
         Input.mousePosition = new Vector3(16.2f, 9.3f, 0);
         Assert.False(crash.OnClashUse(11, true));
