@@ -190,19 +190,26 @@ public class BattleTests
     public void PathCrossesTheRiverByABridgeAndEndsAtTheEnd()
     {
         CrashManager crash = NewFight();
-        List<Vector3> path = crash.FindPath(new navVec3(7, 0, 9), new navVec3(25, 0, 10));
-        Vector3 last = path[path.Count - 1];
-        Assert.Equal(25f, last.x);
-        Assert.Equal(10f, last.z);
-        Vector3 prev = new Vector3(7, 0, 9);
-        foreach (Vector3 p in path)
+        foreach (Vector3[] ends in new[] { new[] { new Vector3(7, 0, 9), new Vector3(25, 0, 10) }, new[] { new Vector3(18.5f, 0, 9.5f), new Vector3(13.5f, 0, 9.5f) } })
         {
-            float zAtRiver = prev.z + (p.z - prev.z) * (15.5f - prev.x) / (p.x - prev.x);
-            if (prev.x < 15.5f && p.x >= 15.5f)
+            List<Vector3> path = crash.FindPath(new navVec3(ends[0].x, 0, ends[0].z), new navVec3(ends[1].x, 0, ends[1].z));
+            Vector3 last = path[path.Count - 1];
+            Assert.Equal(ends[1].x, last.x);
+            Assert.Equal(ends[1].z, last.z);
+            Vector3 prev = ends[0];
+            int crossings = 0;
+            foreach (Vector3 p in path)
             {
-                Assert.True(zAtRiver > 1 && zAtRiver < 4 || zAtRiver > 13 && zAtRiver < 16, "crosses at z " + zAtRiver);
+                Assert.True((p.x - ends[0].x) * (ends[1].x - ends[0].x) >= 0, "behind the start at x " + p.x);
+                float zAtRiver = prev.z + (p.z - prev.z) * (15.5f - prev.x) / (p.x - prev.x);
+                if ((prev.x < 15.5f) != (p.x < 15.5f))
+                {
+                    crossings++;
+                    Assert.True(zAtRiver > 1 && zAtRiver < 4 || zAtRiver > 13 && zAtRiver < 16, "crosses at z " + zAtRiver);
+                }
+                prev = p;
             }
-            prev = p;
+            Assert.Equal(1, crossings);
         }
         Assert.Empty(crash.FindPath(new navVec3(7, 0, 9), new navVec3(40, 0, 9)));
         Assert.True(crash.CheckPoly(new navVec3(20.5, 0, 9.5)));

@@ -210,8 +210,10 @@ namespace Game.NavMesh
         }
 
         /// <summary>
-        /// One way point on each shared edge of the polygon path, where the line from the last way
-        /// point to the end crosses it, kept offset from the edge's ends; the last is the end.
+        /// One way point on each shared edge of the polygon path, kept offset from the edge's ends:
+        /// where the segment from the last way point to the end crosses the edge, else at the end
+        /// of the edge that gives the shorter way from the last way point on to the end. The last
+        /// way point is the end.
         /// </summary>
         public static List<Vector3> calcWayPoints(navMeshInfo mesh, navVec3 vStart, navVec3 vEnd, int[] polyPath, float offset)
         {
@@ -225,7 +227,12 @@ namespace Game.NavMesh
                 double ex = b.x - a.x, ez = b.z - a.z;
                 double dx = vEnd.x - curr.x, dz = vEnd.z - curr.z;
                 double denom = ex * dz - ez * dx;
-                double t = denom == 0 ? 0.5 : ((curr.x - a.x) * dz - (curr.z - a.z) * dx) / denom;
+                double t = denom == 0 ? -1 : ((curr.x - a.x) * dz - (curr.z - a.z) * dx) / denom;
+                double s = denom == 0 ? -1 : ((curr.x - a.x) * ez - (curr.z - a.z) * ex) / denom;
+                if (t < 0 || t > 1 || s < 0 || s > 1)
+                {
+                    t = Dist(curr, a) + Dist(a, vEnd) <= Dist(curr, b) + Dist(b, vEnd) ? 0 : 1;
+                }
                 double edgeLen = Math.Sqrt(ex * ex + ez * ez);
                 double margin = Math.Min(offset / edgeLen, 0.5);
                 t = Math.Max(margin, Math.Min(1 - margin, t));
