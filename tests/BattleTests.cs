@@ -187,6 +187,23 @@ public class BattleTests
     }
 
     [Fact]
+    public void ANewFightsSummonsAreNotTheLastFightsFadedUnits()
+    {
+        CrashManager crash = NewFight();
+        List<ClashFighter> gunners = Play(crash, 11, 20.5f, 9, false, 0);
+        gunners.ForEach(g => Hit(crash, g, 5000));
+        Run(crash, 400);
+        Assert.All(gunners, g => Assert.True(g.bDeadOver));
+        crash = NewFight();
+        Hit(crash, Play(crash, 17, 20.5f, 9, false)[0], 5000);
+        Run(crash, 2);
+        List<ClashFighter> summoned = crash.lFighter.Where(f => f.csvID == 16).ToList();
+        Assert.Contains(summoned, f => f.Id == gunners[1].Id);
+        Run(crash, 40);
+        Assert.All(summoned, f => Assert.True(f.pos.x < 20.4f, f.Id + " stays at x " + f.pos.x));
+    }
+
+    [Fact]
     public void PathCrossesTheRiverByABridgeAndEndsAtTheEnd()
     {
         CrashManager crash = NewFight();

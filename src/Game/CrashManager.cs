@@ -381,6 +381,7 @@ namespace Game
             lClashCard.Clear();
             lAttack.Clear();
             lClashUse.Clear();
+            FighterFactory.Instance.Clear();
 
             bInitCard = false;
 

@@ -48,6 +48,14 @@ namespace Game
         }
 
         /// <summary>
+        /// Forgets every fighter made so far.
+        /// </summary>
+        public void Clear()
+        {
+            dicFighter.Clear();
+        }
+
+        /// <summary>
         /// The fighter whose model this is, or null.
         /// </summary>
         public BaseFighter GetSceneObject(GameObject model)
