@@ -342,6 +342,8 @@ public class BattleTests
         List<ClashFighter> summoned = crash.lFighter.Where(f => f.csvID == 16).ToList();
         Assert.Equal(2, summoned.Count);
         Assert.All(summoned, f => Assert.Equal(crash.GetTimeTick() - 1 + 30, f.uStartTimeTick));
+        Assert.All(summoned, f => Assert.Equal(0f, f.Animation.speed));
+        Assert.All(summoned, f => Assert.Equal("Self-Illumin/Specular", f.Object.GetComponent<SkinnedMeshRenderer>().material.shader.name));
         Assert.InRange(hut.Hp, 640u, 660u);
 
         ClashFighter brute = Play(crash, 17, 12, 9, false)[0];

@@ -718,10 +718,10 @@ namespace Game
                             }
                         }
 
-                        sum.InitParam(SummonID, SummonPos, Mirrored, SummonLevel);
                         // Each summon waits 30 ticks before it acts, and the shader swap in
                         // RefreshModel shows it in that waiting state.
                         sum.uStartTimeTick = CrashManager.Instance.GetTimeTick() + 30;
+                        sum.InitParam(SummonID, SummonPos, Mirrored, SummonLevel);
                         sum.uLastTimeTick = 30;
                         CrashManager.Instance.lFighter.Add(sum);
                     }
@@ -1016,8 +1016,8 @@ namespace Game
                                 }
                             }
                         }
-                        sum.InitParam(SummonID, SummonPos, Mirrored, SummonLevel);
                         sum.uStartTimeTick = CrashManager.Instance.GetTimeTick() + 30;
+                        sum.InitParam(SummonID, SummonPos, Mirrored, SummonLevel);
                         sum.uLastTimeTick = 30;
                         CrashManager.Instance.lFighter.Add(sum);
                     }
