@@ -312,6 +312,12 @@ public class BattleTests
         Run(crash, 30);
         Assert.Equal(270u, bomber.Hp);
         Assert.All(bats, b => Assert.Equal(60u, b.Hp));
+
+        // A repeat under one tick comes back in the same tick, and a later attack still lands.
+        crash.AddDelayAttack(1, false, bomber, 10, 0, 0, 0, false, 0, 0, 0, 2, 0.01f, 0, 0, 0, 0, 0, 0, 0);
+        crash.AddDelayAttack(1, false, bomber, 5, 0, 0, 0, false, 0, 0, 0.1f, 1, 0, 0, 0, 0, 0, 0, 0, 0);
+        Run(crash, 5);
+        Assert.Equal(245u, bomber.Hp);
     }
 
     [Fact]

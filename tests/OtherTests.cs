@@ -75,6 +75,12 @@ public class OtherTests
         Assert.Equal(MoveType.FastMove, MoveOf(fighter).Type);
         Move(queue, fighter, MoveType.FastMove, 5);
         Assert.Equal(5f, MoveOf(fighter).Target.x);
+
+        // Once the dash has finished, a plain move starts again.
+        MoveOf(fighter).Finished = true;
+        Move(queue, fighter, MoveType.Normal, 6);
+        Assert.Equal(MoveType.Normal, MoveOf(fighter).Type);
+        Assert.False(MoveOf(fighter).Finished);
     }
 
     [Fact]

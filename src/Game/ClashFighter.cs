@@ -693,8 +693,8 @@ namespace Game
                         ClashFighter sum = FighterFactory.Instance.GetSceneObject(CrashManager.Instance.m_uAllocID, FighterKind.eClash) as ClashFighter;
                         if (CrashManager.Instance.CheckPoly(new Game.NavMesh.navVec3(tempPos.x, 0, SummonZero)))
                         {
-                            SummonZero += 0.75f;
                             SummonPos.z = SummonZero;
+                            SummonZero += 0.75f;
                         }
                         else
                         {
@@ -705,11 +705,11 @@ namespace Game
                             {
                                 target = tempNavPath[0];
                                 tempNavPath.RemoveAt(0);
-                                float dist = Distance(target);
+                                float dist = Mathf.Sqrt((target.x - tempPos.x) * (target.x - tempPos.x) + (target.z - tempPos.z) * (target.z - tempPos.z));
                                 if (dist > move)
                                 {
-                                    tempPos.x = tempPos.x + (target.x - pos.x) * move / dist;
-                                    tempPos.z = tempPos.z + (target.z - pos.z) * move / dist;
+                                    tempPos.x = tempPos.x + (target.x - tempPos.x) * move / dist;
+                                    tempPos.z = tempPos.z + (target.z - tempPos.z) * move / dist;
                                 }
                                 else
                                 {
@@ -992,8 +992,8 @@ namespace Game
                         ClashFighter sum = FighterFactory.Instance.GetSceneObject(CrashManager.Instance.m_uAllocID, FighterKind.eClash) as ClashFighter;
                         if (CrashManager.Instance.CheckPoly(new Game.NavMesh.navVec3(tempPos.x, 0, SummonZero)))
                         {
-                            SummonZero += 0.75f;
                             SummonPos.z = SummonZero;
+                            SummonZero += 0.75f;
                         }
                         else
                         {
@@ -1004,11 +1004,11 @@ namespace Game
                             {
                                 target = tempNavPath[0];
                                 tempNavPath.RemoveAt(0);
-                                float dist = Distance(target);
+                                float dist = Mathf.Sqrt((target.x - tempPos.x) * (target.x - tempPos.x) + (target.z - tempPos.z) * (target.z - tempPos.z));
                                 if (dist > move)
                                 {
-                                    tempPos.x = tempPos.x + (target.x - pos.x) * move / dist;
-                                    tempPos.z = tempPos.z + (target.z - pos.z) * move / dist;
+                                    tempPos.x = tempPos.x + (target.x - tempPos.x) * move / dist;
+                                    tempPos.z = tempPos.z + (target.z - tempPos.z) * move / dist;
                                 }
                                 else
                                 {

@@ -158,6 +158,7 @@ namespace Game
         {
             StreamReader re = File.OpenText(strPath);
             string strRe = re.ReadToEnd();
+            re.Close();
             mesh = LoadMeshInfo(strRe);
         }
 
@@ -1339,10 +1340,11 @@ namespace Game
                 }
 
                 // Removing after the loop keeps the indexes valid while the loop runs, including
-                // for attacks added during it.
+                // for attacks added during it. Only the attacks that resolved go, so a later attack
+                // that sits between them stays.
                 if (nPos != -1)
                 {
-                    lAttack.RemoveRange(0, nPos + 1);
+                    lAttack.RemoveAll(a => a.uTimeTick <= uTimeTick);
                 }
             }
 

@@ -44,7 +44,7 @@ namespace Game
             {
                 // A running FastMove can only be replaced by another FastMove; any other move type
                 // leaves it untouched.
-                if (moveAction.Type == MoveType.FastMove && Type != MoveType.FastMove) { return; }
+                if (moveAction.Type == MoveType.FastMove && !moveAction.Finished && Type != MoveType.FastMove) { return; }
                 moveAction.Target = TargetPosition;
                 moveAction.Type = Type;
                 moveAction.a2374 = Speed;
