@@ -47,9 +47,9 @@ public class DamageTests
     public void SkillDamageFollowsTheFormula()
     {
         Fighter attacker = NewFighter(), targeter = NewFighter();
-        attacker.a408 = 100;
+        attacker.Attack = 100;
         attacker.fAddDamage = 0.1f;
-        targeter.a6850 = 1000;
+        targeter.Defence = 1000;
         targeter.fDefFact = 3000;
         DataSkill skill = new DataSkill { SkillID = 77, AttackType = 1, DamageRate = 1.5f, DamageAdd = 20, DmgLvUp = 5 };
         attacker.dicSkillPlusValue[77] = 10;
@@ -64,7 +64,7 @@ public class DamageTests
         // (100 x 1.5 + 20 + 5 x 2 + 10) x (1 - 1000 / 4000) x 1.1 = 156.75
         Assert.Equal(157u, damage);
         Assert.Equal(190f, record.BaseDamage);
-        Assert.Equal(0.75f, record.a6852);
+        Assert.Equal(0.75f, record.DefenseRate);
         Assert.Equal(1u, calc.CurrTeam.m_uTotalHitNum);
         Assert.Equal(1u, calc.CurrTeam.m_uAttackHitNum);
         Assert.Contains("Damage Calc Complete:157", output.ToString());
@@ -75,13 +75,13 @@ public class DamageTests
     public void ElementRelationBoostsResistsOrLeavesDamage()
     {
         Fighter attacker = NewFighter(), targeter = NewFighter();
-        attacker.a408 = 100;
+        attacker.Attack = 100;
         Assert.Equal(100u, Calc(attacker, targeter, Skill()));
-        attacker.a3572 = 2;
-        targeter.a3572 = 1;
+        attacker.m_Element = 2;
+        targeter.m_Element = 1;
         Assert.Equal(130u, Calc(attacker, targeter, Skill()));
-        attacker.a3572 = 1;
-        targeter.a3572 = 2;
+        attacker.m_Element = 1;
+        targeter.m_Element = 2;
         targeter.fBaseElemetDamageDec[0] = 0.1f;
         SDamageCalc record;
         Assert.Equal(63u, Calc(attacker, targeter, Skill(), out record));
@@ -95,8 +95,8 @@ public class DamageTests
     public void DefenceCutsByRateThenFlatAndRemovesAtMost35Percent()
     {
         Fighter attacker = NewFighter(), targeter = NewFighter();
-        attacker.a408 = 1000;
-        targeter.a6850 = 200;
+        attacker.Attack = 1000;
+        targeter.Defence = 200;
         targeter.fDefFact = 1000;
         attacker.IgnoreDefenceRate = 0.5f;
         attacker.IgnoreDefenceValue = 30;
@@ -113,7 +113,7 @@ public class DamageTests
     public void CritAndAirShareOneMultiplierAndTheCapComesBeforeTheHitRate()
     {
         Fighter attacker = NewFighter(), targeter = NewFighter();
-        attacker.a408 = 100;
+        attacker.Attack = 100;
         attacker.AirDamageRate = 0.1f;
         targeter.Play("fly", 0, false);
         // 1 + (0.2 + 0.1) + 0.5
@@ -131,7 +131,7 @@ public class DamageTests
     public void TestOptionDealsOneAndMustKillDealsTheTargetsHp()
     {
         Fighter attacker = NewFighter(), targeter = NewFighter();
-        attacker.a408 = 100;
+        attacker.Attack = 100;
         targeter.Hp = 5000;
         calc.TestDamageOption = true;
         Assert.Equal(1u, Calc(attacker, targeter, Skill()));
@@ -145,7 +145,7 @@ public class DamageTests
     public void FloorHitDropsHpBallsOnce()
     {
         Fighter attacker = NewFighter(), targeter = NewFighter();
-        attacker.a408 = 100;
+        attacker.Attack = 100;
         attacker.bPlayer = true;
         attacker.FloorDamageRate = 0.5f;
         targeter.Play("floor", 0, false);

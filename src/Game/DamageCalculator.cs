@@ -47,14 +47,14 @@ namespace Game
                 XDebug.Log("CalcSkillDamage Begin " + attacker.Id + "->" + targeter.Id);
             }
             //攻击伤害Calc
-            float MaxDamage = attacker.a408 * (skillData.MaxDamageRate + skillData.MaxDamageRateLvUp * (nSkillLevel - 1));
+            float MaxDamage = attacker.Attack * (skillData.MaxDamageRate + skillData.MaxDamageRateLvUp * (nSkillLevel - 1));
 
             //最大伤害计算结束
 
-            float Damage = attacker.a408 * skillData.DamageRate + skillData.DamageAdd + skillData.DmgLvUp * (nSkillLevel - 1);
+            float Damage = attacker.Attack * skillData.DamageRate + skillData.DamageAdd + skillData.DmgLvUp * (nSkillLevel - 1);
             if (GamePortal.Instance.bOutputDamageCalc)
             {
-                XDebug.Log("Damage = " + attacker.a408 + "x" + skillData.DamageRate + "+" + skillData.DamageAdd + "+ (" + skillData.DmgLvUp + "x (" + nSkillLevel + "-1)");
+                XDebug.Log("Damage = " + attacker.Attack + "x" + skillData.DamageRate + "+" + skillData.DamageAdd + "+ (" + skillData.DmgLvUp + "x (" + nSkillLevel + "-1)");
                 XDebug.Log("Damage = " + Damage);
             }
             // Each of these three bonuses applies only when positive, so a negative value never
@@ -100,7 +100,7 @@ namespace Game
             DamageCalc.BaseDamage = Damage;
 
             //属性计算 根据属性关系增加伤害
-            CritType = Instance.GetElementRelation(attacker.a3572, targeter.a3572);
+            CritType = Instance.GetElementRelation(attacker.m_Element, targeter.m_Element);
             CritValue = 0;
 
             float ElementDamagePer = 1f;
@@ -125,7 +125,7 @@ namespace Game
             }
 
             //防御计算
-            float FinalDef = targeter.a6850;
+            float FinalDef = targeter.Defence;
 
             if (attacker.IgnoreDefenceRate != 0f)
             {
@@ -163,19 +163,19 @@ namespace Game
             // When the skill ignores defence, the computed rate is discarded and recorded as 1.
             if (!skillData.IgnoreDefence)
             {
-                DamageCalc.a6852 = DefenseRate;
+                DamageCalc.DefenseRate = DefenseRate;
 
                 Damage *= DefenseRate;
                 if (GamePortal.Instance.bOutputDamageCalc)
                 {
-                    XDebug.Log("Defence： " + targeter.a6850 + " Fact:" + targeter.fDefFact + " FinalDef:" + FinalDef);
+                    XDebug.Log("Defence： " + targeter.Defence + " Fact:" + targeter.fDefFact + " FinalDef:" + FinalDef);
                     XDebug.Log("Damage *= DefenseRate " + DefenseRate);
                     XDebug.Log("Damage = " + Damage);
                 }
             }
             else
             {
-                DamageCalc.a6852 = 1;
+                DamageCalc.DefenseRate = 1;
             }
 
 
@@ -190,21 +190,21 @@ namespace Game
             DamageCalc.DamageAdd = fAddDmgRate;
 
             //攻击方属性基础攻击减伤
-            if (attacker.a3572 > 0 && attacker.a3572 <= targeter.fBaseElemetDamageDec.Length)
+            if (attacker.m_Element > 0 && attacker.m_Element <= targeter.fBaseElemetDamageDec.Length)
             {
-                fAddDmgRate -= targeter.fBaseElemetDamageDec[attacker.a3572 - 1];
+                fAddDmgRate -= targeter.fBaseElemetDamageDec[attacker.m_Element - 1];
                 if (GamePortal.Instance.bOutputDamageCalc)
                 {
-                    XDebug.Log("DamagePer -= targeter.fBaseElemetDamageDec[attacker.m_Element - 1](" + targeter.fBaseElemetDamageDec[attacker.a3572 - 1] + ")");
+                    XDebug.Log("DamagePer -= targeter.fBaseElemetDamageDec[attacker.m_Element - 1](" + targeter.fBaseElemetDamageDec[attacker.m_Element - 1] + ")");
                 }
             }
             //攻击方属性持续攻击减伤
-            if (attacker.a3572 > 0 && attacker.a3572 <= targeter.fStatusElemetDamageDec.Length)
+            if (attacker.m_Element > 0 && attacker.m_Element <= targeter.fStatusElemetDamageDec.Length)
             {
-                fAddDmgRate -= targeter.fStatusElemetDamageDec[attacker.a3572 - 1];
+                fAddDmgRate -= targeter.fStatusElemetDamageDec[attacker.m_Element - 1];
                 if (GamePortal.Instance.bOutputDamageCalc)
                 {
-                    XDebug.Log("DamagePer -= 1targeter.fStatusElemetDamageDec[attacker.m_Element - 1](" + targeter.fStatusElemetDamageDec[attacker.a3572 - 1] + ")");
+                    XDebug.Log("DamagePer -= 1targeter.fStatusElemetDamageDec[attacker.m_Element - 1](" + targeter.fStatusElemetDamageDec[attacker.m_Element - 1] + ")");
                 }
             }
             // Only the element reductions are kept here, as the gap between the plain bonus rate
@@ -221,10 +221,10 @@ namespace Game
             //性别攻防Calc
             float SexDmgRate = 1f;
 
-            // An a2297 of 0 picks the male rates. The target's taken-damage rate is chosen by the
+            // A Sex of 0 picks the male rates. The target's taken-damage rate is chosen by the
             // attacker's value, and the attacker's dealt rate by the target's value. Both add to
             // one multiplier.
-            if (attacker.a2297 == 0)
+            if (attacker.Sex == 0)
             {
                 SexDmgRate += targeter.BeMaleDamageRate;
                 if (GamePortal.Instance.bOutputDamageCalc)
@@ -241,7 +241,7 @@ namespace Game
                 }
             }
 
-            if (targeter.a2297 == 0)
+            if (targeter.Sex == 0)
             {
                 SexDmgRate += attacker.MaleDamageRate;
                 if (GamePortal.Instance.bOutputDamageCalc)
@@ -278,7 +278,7 @@ namespace Game
             //战斗状态 Round_ManualSkill 状态下使用主动技能伤害增加
             if (Instance.GetState() == FightState.Round_ManualSkill)
             {
-                if (attacker.a6150 == 1)
+                if (attacker.XPSkillNum == 1)
                 {
                     if (GamePortal.Instance.bOutputDamageCalc)
                     {
@@ -286,7 +286,7 @@ namespace Game
                     }
                     Damage *= GameConfig.Instance.GetFloat("SkillNumDamageRate1");
                 }
-                else if (attacker.a6150 == 2)
+                else if (attacker.XPSkillNum == 2)
                 {
                     if (GamePortal.Instance.bOutputDamageCalc)
                     {
@@ -294,7 +294,7 @@ namespace Game
                     }
                     Damage *= GameConfig.Instance.GetFloat("SkillNumDamageRate2");
                 }
-                else if (attacker.a6150 == 3)
+                else if (attacker.XPSkillNum == 3)
                 {
                     if (GamePortal.Instance.bOutputDamageCalc)
                     {
@@ -364,7 +364,7 @@ namespace Game
                         for (int i = 0; i < GameConfig.Instance.GetInt("HPBallDropNum"); i++)
                         {
                             int mIdx = EffectManager.Instance.a2003(GameConfig.Instance.GetInt("GetHPEffect"), targeter.Pos, targeter.Pos, a1825, true);
-                            Instance.a31(targeter.Pos, mIdx, CurrTeam.m_fFloorDamageRate);
+                            Instance.AddHpBall(targeter.Pos, mIdx, CurrTeam.m_fFloorDamageRate);
                         }
                         if (Instance.m_dicSkillHPDropCount.ContainsKey(skillData.SkillID))
                         {
@@ -569,22 +569,22 @@ namespace Game
         {
             get
             {
-                return this.aer;
+                return this.showSkillCollider;
             }
             set
             {
-                this.aer = value;
+                this.showSkillCollider = value;
             }
         }
         public bool bShowCharCollider
         {
             get
             {
-                return this.aes;
+                return this.showCharCollider;
             }
             set
             {
-                this.aes = value;
+                this.showCharCollider = value;
             }
         }
         /// <summary>
@@ -635,7 +635,7 @@ namespace Game
         {
             get
             {
-                return DamageCalculator.a3615;
+                return DamageCalculator._instance;
             }
         }
     }

@@ -15,7 +15,7 @@ namespace Game
             public float fRate;
         }
 
-        private static DamageCalculator a3615 = new DamageCalculator();
+        private static DamageCalculator _instance = new DamageCalculator();
 
         public FightTeam CurrTeam = new FightTeam();
         public FightState State = FightState.Round_Normal;
@@ -30,8 +30,8 @@ namespace Game
         /// Parent of the dropped balls' effects.
         /// </summary>
         public GameObject a1825;
-        private bool aer;
-        private bool aes;
+        private bool showSkillCollider;
+        private bool showCharCollider;
 
         public Dictionary<uint, int> m_dicSkillFloorHit = new Dictionary<uint, int>();
         public Dictionary<uint, int> m_dicSkillAirHit = new Dictionary<uint, int>();
@@ -63,7 +63,7 @@ namespace Game
         /// <summary>
         /// Keeps an HP ball dropped at pos.
         /// </summary>
-        public void a31(Vector3 pos, int nEffect, float fRate)
+        public void AddHpBall(Vector3 pos, int nEffect, float fRate)
         {
             SHpBall ball = new SHpBall();
             ball.Pos = pos;

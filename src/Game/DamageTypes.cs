@@ -32,10 +32,7 @@ namespace Game
     {
         public float BaseDamage;
         public float ElementDamageRate;
-        /// <summary>
-        /// Defence rate.
-        /// </summary>
-        public float a6852;
+        public float DefenseRate;
         public float DamageAdd;
         public float ElementDamageDec;
         public float SexDamageRate;

@@ -8,18 +8,12 @@ namespace Game
     /// </summary>
     public class Fighter : BaseFighter
     {
-        /// <summary>
-        /// Attack.
-        /// </summary>
-        public float a408;
+        public float Attack;
         /// <summary>
         /// Element, 1 to 5; 0 is none.
         /// </summary>
-        public sbyte a3572;
-        /// <summary>
-        /// Defence.
-        /// </summary>
-        public float a6850;
+        public sbyte m_Element;
+        public float Defence;
         public float fDefFact;
         public float IgnoreDefenceRate;
         public float IgnoreDefenceValue;
@@ -33,7 +27,7 @@ namespace Game
         /// <summary>
         /// Sex: 0 is male.
         /// </summary>
-        public int a2297;
+        public int Sex;
         public float BeMaleDamageRate;
         public float BeFemaleDamageRate;
         public float MaleDamageRate;
@@ -42,7 +36,7 @@ namespace Game
         /// <summary>
         /// Number of manual skills used together, 1 to 3.
         /// </summary>
-        public int a6150;
+        public int XPSkillNum;
         public float ComboDamageRate;
         public float XPComboDamageRate;
         public float FloorDamageRate;
