@@ -35,7 +35,7 @@ public class OtherTests
 
     static void Move(EventQueue queue, Fighter fighter, MoveType type, float x)
     {
-        queue.Push(new MoveEvent { a278 = fighter, Type = type, TargetPosition = new Vector3(x, 0, 0), Speed = x });
+        queue.Push(new MoveEvent { Fighter = fighter, Type = type, TargetPosition = new Vector3(x, 0, 0), Speed = x });
         queue.Update();
     }
 
@@ -67,7 +67,7 @@ public class OtherTests
         Assert.False(MoveOf(fighter).Finished);
         Move(queue, fighter, MoveType.Normal, 2);
         Assert.Equal(2f, MoveOf(fighter).Target.x);
-        Assert.Equal(2f, MoveOf(fighter).a2374);
+        Assert.Equal(2f, MoveOf(fighter).Speed);
 
         Move(queue, fighter, MoveType.FastMove, 3);
         Move(queue, fighter, MoveType.Normal, 4);

@@ -12,16 +12,11 @@ namespace Game
         /// <summary>
         /// The fighter the event acts on.
         /// </summary>
-        public Fighter a278;
+        public Fighter Fighter;
 
         /// <summary>
         /// Runs the event.
         /// </summary>
-        public void a1811()
-        {
-            Apply();
-        }
-
         public abstract void Apply();
     }
 
@@ -46,14 +41,11 @@ namespace Game
     {
         public MoveType Type;
         public Vector3 Target;
-        /// <summary>
-        /// Speed.
-        /// </summary>
-        public float a2374;
+        public float Speed;
         /// <summary>
         /// The actor moved towards.
         /// </summary>
-        public BaseFighter a2357;
+        public BaseFighter Actor;
         public bool Finished = true;
 
         public void Start()

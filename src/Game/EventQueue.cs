@@ -32,7 +32,7 @@ namespace Game
 			// Count is reread every pass, so events pushed while the queue runs also run in this
 			// update before the clear.
 			for (int i = 0; i < Events.Count; ++i) {
-				Events[i].a1811();
+				Events[i].Apply();
 			}
 			Events.Clear();
 		}

@@ -38,8 +38,8 @@ namespace Game
         /// </summary>
         public override void Apply()
         {
-            if (this.a278 == null) { return; }
-            MoveAction moveAction = this.a278.a2606[ActionKind.Move] as MoveAction;
+            if (this.Fighter == null) { return; }
+            MoveAction moveAction = this.Fighter.a2606[ActionKind.Move] as MoveAction;
             if (moveAction != null)
             {
                 // A running FastMove can only be replaced by another FastMove; any other move type
@@ -47,8 +47,8 @@ namespace Game
                 if (moveAction.Type == MoveType.FastMove && !moveAction.Finished && Type != MoveType.FastMove) { return; }
                 moveAction.Target = TargetPosition;
                 moveAction.Type = Type;
-                moveAction.a2374 = Speed;
-                moveAction.a2357 = Actor;
+                moveAction.Speed = Speed;
+                moveAction.Actor = Actor;
                 // A FastMove always restarts the action. Other types start it only after the
                 // previous move has finished; otherwise the running move takes the new values.
                 if (moveAction.Finished || Type == MoveType.FastMove)
