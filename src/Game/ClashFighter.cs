@@ -360,8 +360,8 @@ namespace Game
 		public void AddStatus(uint statusId, float endTime, float atk, float fAtkPer, float fAtkSpeed, float fSpeedPer)
         {
             SClashStatus status = new SClashStatus();
-            status.a3138 = endTime;
-            status.a3108 = atk;
+            status.fEndTime = endTime;
+            status.fAtk = atk;
             status.fAtkPer = fAtkPer;
             status.fSpeedPer = fSpeedPer;
             status.fAtkSpeed = fAtkSpeed;
@@ -627,12 +627,12 @@ namespace Game
             Dictionary<uint, SClashStatus> tempCheckStatus = new Dictionary<uint, SClashStatus>(lStatus);
             foreach (KeyValuePair<uint, SClashStatus> kv in tempCheckStatus)
             {
-                // A status counts as active until its end time, which is a3138 compared against
+                // A status counts as active until its end time, which is fEndTime compared against
                 // CrashManager time. The modifiers of all active statuses add together. For
                 // example, two statuses with fAtkPer 0.2 and 0.3 give an attack multiplier of 1.5.
-                if (CrashManager.Instance.Time < kv.Value.a3138)
+                if (CrashManager.Instance.Time < kv.Value.fEndTime)
                 {
-                    temp_fStatusAtk += kv.Value.a3108;
+                    temp_fStatusAtk += kv.Value.fAtk;
                     temp_fStatusAtkPer += kv.Value.fAtkPer;
 
                     temp_fStatusSpeedPer += kv.Value.fSpeedPer;

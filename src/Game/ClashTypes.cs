@@ -36,11 +36,11 @@ namespace Game
         /// <summary>
         /// End time, in battle seconds.
         /// </summary>
-        public float a3138;
+        public float fEndTime;
         /// <summary>
         /// Flat attack bonus.
         /// </summary>
-        public float a3108;
+        public float fAtk;
         public float fAtkPer;
         public float fSpeedPer;
         public float fAtkSpeed;
