@@ -134,7 +134,7 @@ namespace Game
         /// </summary>
         public float Time
         {
-            get { return (float)uTimeTick * 0.033f; }
+            get { return uTimeTick * 0.033f; }
         }
 	  
         /// <summary>
@@ -1267,7 +1267,7 @@ namespace Game
                                 {
                                     int nSelect = 0;
                                     if (!pAtk.bAoeByHP)
-                                        nSelect = (int)((uint)random() % (uint)lFind.Count);
+                                        nSelect = (int)(random() % (uint)lFind.Count);
                                     ClashFighter pP = lFind[nSelect];
                                     lFind.RemoveAt(nSelect);
 

@@ -18,8 +18,7 @@ namespace Game
 
 		public System.Collections.Generic.IEnumerator<Event> GetEnumerator()
 		{
-			// The list's boxed enumerator always implements this interface.
-			return (System.Collections.Generic.IEnumerator<Event>)this.Events.GetEnumerator();
+			return this.Events.GetEnumerator();
 		}
 
 		public void Push(Event e)

@@ -27,7 +27,7 @@ namespace Game
         /// </summary>
         public BaseFighter CreateEntity(uint id, FighterKind kind)
         {
-            BaseFighter fighter = kind == FighterKind.eClash ? (BaseFighter)new ClashFighter() : new Fighter();
+            BaseFighter fighter = kind == FighterKind.eClash ? new ClashFighter() : new Fighter();
             fighter.Id = id;
             fighter.Kind = kind;
             dicFighter[id] = fighter;
